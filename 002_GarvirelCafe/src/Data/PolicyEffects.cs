@@ -245,8 +245,9 @@ namespace Garvirel.Cafe.Data
             {
                 FuelValue vmt = this.VMT.CalcSum(regClass);
                 // The share is this fuel's VMT over the class's VMT across all fuels, both taken
-                // from the same class sum. Example: 250 of 1,000 VMT gives 0.25.
-                return vmt[fuelType] / vmt.Total;
+                // from the same class sum. Example: 250 of 1,000 VMT gives 0.25. A class with no
+                // VMT gives 0.
+                return (vmt.Total != 0) ? vmt[fuelType] / vmt.Total : 0;
             }
         }
 

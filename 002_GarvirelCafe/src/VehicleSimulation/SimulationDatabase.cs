@@ -130,16 +130,16 @@ namespace Garvirel.Cafe.VehicleSimulation
                     return false;
                 }
                 // A matching cached version skips extraction entirely. The files already on disk
-                // are then trusted to be complete, because dbver is written before the data files.
+                // are then trusted to be complete, because the version is written to dbver only
+                // after every required file was written out.
                 if (zipver == ver)
                 {
                     return true;
                 }
-                // The writer opened here only records the version. It is closed at the first
-                // data-file marker, so any line between the version and that marker also lands in
-                // dbver.
+                // The writer opened here empties dbver, so a failed extraction leaves no matching
+                // version behind. It is closed at the first data-file marker, so any line between
+                // the version and that marker lands in dbver until the version replaces it.
                 sw = new StreamWriter(zipverfile, false);
-                sw.WriteLine(ver);
                 while ((line = sr.ReadLine()) != null)
                 {
                     if (line == startCommand)
@@ -180,6 +180,7 @@ namespace Garvirel.Cafe.VehicleSimulation
                         return false;
                     }
                 }
+                File.WriteAllText(zipverfile, ver + Environment.NewLine);
                 return true;
             }
             catch (Exception ex)

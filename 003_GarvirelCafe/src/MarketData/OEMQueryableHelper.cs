@@ -73,9 +73,9 @@ namespace Garvirel.Cafe.MarketData {
         }
 
         private static IVehicleInfo GetRevisionOrBaselineInfo(IVehicle veh, int? year) {
-            // With a null year the raw baseline is read; a given year reads that revision, which
-            // may be null before revisions exist.
-            return year != null ? veh.GetRevision(year) : veh.BaselineInfo;
+            // With a null year the raw baseline is read; a given year reads that revision, and the
+            // baseline while that revision does not exist yet.
+            return (year != null ? veh.GetRevision(year) : null) ?? (IVehicleInfo)veh.BaselineInfo;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.IO.Compression;
@@ -85,12 +86,14 @@ namespace Garvirel.Cafe.Model
         public static SessionData ReadV2(string path)
         {
             MemoryStream dataStream = null;
+            FileStream fileStream = null;
             ZipArchive zipArchive = null;
 
             try
             {
                 dataStream = new MemoryStream();
-                zipArchive = new ZipArchive(OpenFileStream(path), ZipArchiveMode.Read);
+                fileStream = OpenFileStream(path);
+                zipArchive = new ZipArchive(fileStream, ZipArchiveMode.Read);
 
                 using (var zs = zipArchive.Entries[0].Open())
                 {
@@ -112,6 +115,7 @@ namespace Garvirel.Cafe.Model
                 }
 
                 zipArchive?.Dispose();
+                fileStream?.Dispose();
             }
         }
 
@@ -205,6 +209,7 @@ namespace Garvirel.Cafe.Model
         {
             // assume exceptions passed up stack to calling methods
             BinaryFormatter serializingObject = new BinaryFormatter();
+            serializingObject.Binder = new SessionDataBinder();
             dataStream.Seek(0, SeekOrigin.Begin);
             return serializingObject.Deserialize(dataStream);
         }
@@ -212,6 +217,42 @@ namespace Garvirel.Cafe.Model
         private static FileStream OpenFileStream(string path)
         {
             return File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+        }
+
+        /// <summary>
+        /// Lets the formatter create only the types that session data is made of: the model's own
+        /// types, plain system values and the generic collections, and arrays of these. Any other
+        /// type named in a file stops the read, so no foreign object is built on load.
+        /// </summary>
+        private sealed class SessionDataBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsSessionDataType(type))
+                {
+                    throw new SerializationException("The session file holds a type that session data may not contain: " + typeName);
+                }
+                return type;
+            }
+
+            private static bool IsSessionDataType(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsSessionDataType(type.GetElementType());
+                }
+                if (type.IsGenericType && !type.GetGenericArguments().All(IsSessionDataType))
+                {
+                    return false;
+                }
+                return type.Assembly.GetName().Name.StartsWith("Garvirel.Cafe", StringComparison.Ordinal)
+                    || type.IsPrimitive || type.IsEnum || type == typeof(object) || type == typeof(string)
+                    || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid)
+                    || type.Namespace == "System.Collections.Generic"
+                    || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>))
+                    || typeof(StringComparer).IsAssignableFrom(type);
+            }
         }
         #endregion
     }

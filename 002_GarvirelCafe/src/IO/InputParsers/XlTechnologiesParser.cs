@@ -255,6 +255,9 @@ namespace Garvirel.Cafe.IO.InputParsers
 			if (!VerifyIndexes($"{wsName} worksheet", tblIndexes, tables, req))
 				return;
 
+			if (!VerifyIndexes($"{wsName} worksheet", tableIndexes, tableHeaders))
+				return;
+
 			// Engine sheets are exempt from the battery comparison because their battery table is
 			// never read.
 			if ((cStats.MinYear != mrStats.MinYear) ||

@@ -457,9 +457,9 @@ namespace Garvirel.Cafe.Reporting.Generators
                         double vehCAFE2CycleTv = Standards.GetAverageVehicleFERating(scen, year, rev, settings, false, true);
 
                         mfrSales[vehClass] += vehSales;
-                        // Accumulates sales × target, so after finalizing, PStandard = total sales
-                        // / Σ(sales × target).
-                        mfrPStandTv[vehClass] += vehSales * vehTarget;
+                        // Accumulates Σ(sales / target), so after finalizing, PStandard = total sales
+                        // / Σ(sales / target).
+                        mfrPStandTv[vehClass] += vehSales / vehTarget;
                         // Accumulates Σ(sales / rating). Example: 100 sales at 30 and 100 at 40
                         // give 3.333 + 2.5 = 5.833, and finalizing yields 200 / 5.833 = 34.29.
                         mfrCAFE2CycleTv[vehClass] += vehSales / vehCAFE2CycleTv;
@@ -586,6 +586,7 @@ namespace Garvirel.Cafe.Reporting.Generators
                     a2.DeltaTaxCredit += sales * a1.DeltaTaxCredit;
                     a2.DeltaBatteryTaxCredit += sales * a1.DeltaBatteryTaxCredit;
                     a2.DeltaConsumerWtp += sales * a1.DeltaConsumerWtp;
+                    a2.TechBurden += sales * a1.TechBurden;
 
                     // Also loop through the second group item that gives your productivity (hrs worked) levels
                     LaborHoursValue h1 = JobsValues[regClass];

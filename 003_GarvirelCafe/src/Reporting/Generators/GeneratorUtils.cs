@@ -219,7 +219,8 @@ namespace Garvirel.Cafe.Reporting.Generators
             AppendRoundedHelper(generator, rating.PrimaryValue, digits, format);
 
             // The second column shows electricity when that share is nonzero and only otherwise
-            // E85. A single-fuel vehicle gets an empty cell so later columns keep their position.
+            // E85. A single-fuel vehicle, or a multi-fuel one with neither share, gets an empty
+            // cell so later columns keep their position.
             if (fuelShare.IsMultiFuel)
             {
                 if (fuelShare.Electricity != 0)
@@ -227,6 +228,8 @@ namespace Garvirel.Cafe.Reporting.Generators
                 else
                     if (fuelShare.Ethanol85 != 0)
                     AppendRoundedHelper(generator, rating.Ethanol85, digits, format);
+                    else
+                        generator.AppendEmpty(1);
             }
             else
                 generator.AppendEmpty(1);

@@ -180,8 +180,8 @@ namespace Garvirel.Cafe.IO.Reporting.CSV
         private void Write(FuelValue value, FuelValue fuelShare)
         {
             // The secondary column gets the electricity value if that share is non-zero, otherwise
-            // the E85 value. A multi-fuel share with neither writes only one cell, which shifts
-            // the following columns.
+            // the E85 value. A multi-fuel share with neither writes an empty secondary cell, so the
+            // following columns keep their place.
             if (fuelShare.IsMultiFuel)
             {
                 Write(value.PrimaryValue);
@@ -195,6 +195,7 @@ namespace Garvirel.Cafe.IO.Reporting.CSV
                     Write(value.Ethanol85);
                     return;
                 }
+                WriteEmpty();
             }
             else
             {
