@@ -222,9 +222,9 @@ namespace Garvirel.Cafe.Data
             // VMT sum is the numerator. A zero divisor returns 0 instead of dividing, so a
             // class/fuel with no fuel use reports 0. Example: 30,000 VMT over 1,000 gallons gives
             // 30.
-            double rawVMT = gallons.CalcSum(regClass)[fuelType];
-            if (rawVMT != 0)
-                return this.VMT.CalcSum(regClass)[fuelType] / rawVMT;
+            double rawGallons = gallons.CalcSum(regClass)[fuelType];
+            if (rawGallons != 0)
+                return this.VMT.CalcSum(regClass)[fuelType] / rawGallons;
             else
                 return 0;
 

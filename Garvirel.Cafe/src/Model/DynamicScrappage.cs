@@ -117,14 +117,14 @@ namespace Garvirel.Cafe.Model
                 {
                     // In later years, slot 0 (the newest model year) is replaced with that year's
                     // sales. Slots 1 to 39 come from aging the previous year.
-                    VSValue<FleetData> belated = CalculateModelYearData(data, i);
+                    VSValue<FleetData> modelYearData = CalculateModelYearData(data, i);
                     for (int j = 0; j < cfd.Items.Length; j++)
                     {
                         // Segments whose scrappage is not estimated keep whatever their arrays
                         // already hold.
                         if (_scrapValues.EstimateScrappage.Items[j])
                         {
-                            cfd.Items[j][0] = belated.Items[j];
+                            cfd.Items[j][0] = modelYearData.Items[j];
                         }
                     }
                 }
@@ -314,16 +314,16 @@ namespace Garvirel.Cafe.Model
                     ratioS = 1 - Math.Exp(Math.Log(finalRate / ratio) / (40 - Math.Max(i, maxInflection)));
                 }
                 // Calculate the fleet
-                int lnSj1 = i + 1;
+                int nextAge = i + 1;
                 // Ages the cohort by one slot, so age 39 drops out and slot 0 is left for the next
                 // model year.
-                result[lnSj1] = fd;
-                result[lnSj1].Fleet = fd.Fleet * (1 - ratioS);
-                result[lnSj1].Lag3Scrappage = fd.Lag2Scrappage;
-                result[lnSj1].Lag2Scrappage = fd.LagScrappage;
+                result[nextAge] = fd;
+                result[nextAge].Fleet = fd.Fleet * (1 - ratioS);
+                result[nextAge].Lag3Scrappage = fd.Lag2Scrappage;
+                result[nextAge].Lag2Scrappage = fd.LagScrappage;
                 // Stores the log-odds of this year's rate as the first lag. A rate of 0 gives
                 // negative infinity here.
-                result[lnSj1].LagScrappage = Math.Log(ratioS / (1 - ratioS));
+                result[nextAge].LagScrappage = Math.Log(ratioS / (1 - ratioS));
             }
             return result;
         }

@@ -504,7 +504,7 @@ namespace Garvirel.Cafe.IO.InputParsers
 				int    phaseinYear = GetInt32 (row, tableIndexes[3], 0);
 				double creditsMY25 = GetDouble(row, tableIndexes[4], 0.0);
 				double creditsMY26 = GetDouble(row, tableIndexes[5], 0.0);
-				double creditsHPDV = GetDouble(row, tableIndexes[6], 0.0);
+				double creditsHDPUV = GetDouble(row, tableIndexes[6], 0.0);
 
 				// The per-class arrays are passed by reference, so their null slots for absent
 				// class rows carry over.
@@ -515,7 +515,7 @@ namespace Garvirel.Cafe.IO.InputParsers
 					["PhaseInStartYear"]        = phaseinYear,
 					["ZevCreditsMY2025"]        = creditsMY25,
 					["ZevCreditsMY2026"]        = creditsMY26,
-					["ZevCreditsHDPUV"]         = creditsHPDV,
+					["ZevCreditsHDPUV"]         = creditsHDPUV,
 					["Attributes"]              = techInfo[index].Attributes,
 					["VehicleCosts"]            = techInfo[index].VehCosts,
 					["EngineCosts"]             = techInfo[index].EngCosts

@@ -23,8 +23,8 @@ namespace Garvirel.Cafe.Reporting.Generators
     {
         private VehicleDiagnosticReportData _vehData;
 
-        public VehiclesDiagnosticReportDataGenerator(Scenario sen, ReportingData data, ModelingSettings settings)
-            : base(sen, data, settings)
+        public VehiclesDiagnosticReportDataGenerator(Scenario scen, ReportingData data, ModelingSettings settings)
+            : base(scen, data, settings)
         {
         }
 
@@ -232,10 +232,10 @@ namespace Garvirel.Cafe.Reporting.Generators
             GeneratorUtils.AppendCostValue(this, revision.ComplianceCosts.TotalTechCost);
             GeneratorUtils.AppendCostValue(this, _vehData.InitSimResult.GetBatteryCost(revision.TechnologyClass));
             GeneratorUtils.AppendCostValue(this, _vehData.SimResult.GetBatteryCost(revision.TechnologyClass));
-            GeneratorUtils.AppendRounded(this, GetBatteyLearningRate(baseline));
-            GeneratorUtils.AppendRounded(this, GetBatteyLearningRate(revision));
+            GeneratorUtils.AppendRounded(this, GetBatteryLearningRate(baseline));
+            GeneratorUtils.AppendRounded(this, GetBatteryLearningRate(revision));
 
-            double GetBatteyLearningRate(IVehicleInfo vehInfo)
+            double GetBatteryLearningRate(IVehicleInfo vehInfo)
             {
                 var techInfo = Settings.Technologies.TechnologyList;
                 var maxBattTechIndex = vehInfo.GetMaxBatteryTech();

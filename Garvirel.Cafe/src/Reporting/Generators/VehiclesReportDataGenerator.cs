@@ -324,7 +324,7 @@ namespace Garvirel.Cafe.Reporting.Generators
         private void AppendSalesAndCosts(int year)
         {
             var revision = _vehData.VehicleRevision;
-            var update = revision.ComplianceCosts;
+            var complianceCosts = revision.ComplianceCosts;
             var aux = revision.AuxiliaryHevCosts;
 
             // Baseline sales are written even when revision sales are zero.
@@ -352,13 +352,13 @@ namespace Garvirel.Cafe.Reporting.Generators
             GeneratorUtils.AppendCostValue(this, laborHours.BaseHours / revision.Sales);
             GeneratorUtils.AppendCostValue(this, laborHours.InnovationHours / revision.Sales);
 
-            GeneratorUtils.AppendCostValue(this, update.InnovativeTechCost);
-            GeneratorUtils.AppendCostValue(this, update.TotalAcOcCost);
-            GeneratorUtils.AppendCostValue(this, update.BatteryTechCost);
-            GeneratorUtils.AppendCostValue(this, update.NonBatteryTechCost);
-            GeneratorUtils.AppendCostValue(this, update.TotalTechCost);
-            GeneratorUtils.AppendCostValue(this, update.RegCost);
-            GeneratorUtils.AppendCostValue(this, update.MaintRepairCost);
+            GeneratorUtils.AppendCostValue(this, complianceCosts.InnovativeTechCost);
+            GeneratorUtils.AppendCostValue(this, complianceCosts.TotalAcOcCost);
+            GeneratorUtils.AppendCostValue(this, complianceCosts.BatteryTechCost);
+            GeneratorUtils.AppendCostValue(this, complianceCosts.NonBatteryTechCost);
+            GeneratorUtils.AppendCostValue(this, complianceCosts.TotalTechCost);
+            GeneratorUtils.AppendCostValue(this, complianceCosts.RegCost);
+            GeneratorUtils.AppendCostValue(this, complianceCosts.MaintRepairCost);
 
             GeneratorUtils.AppendCostValue(this, aux.TaxCredit);
             GeneratorUtils.AppendCostValue(this, aux.BatteryTaxCredit);

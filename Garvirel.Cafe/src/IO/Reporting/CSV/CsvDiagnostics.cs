@@ -106,12 +106,12 @@ namespace Garvirel.Cafe.IO.Reporting.CSV
                         + (techUtil.IsSuperseded((int)year) ? "S" : string.Empty);
 
                     var isBaselineTech = veh.BaselineInfo.UsedTechnologiesFull[i];
-                    var isFlexivleBaseline = veh.BaselineInfo.HevType.IsShevAndLater();
+                    var isFlexibleBaseline = veh.BaselineInfo.HevType.IsShevAndLater();
 
                     // A baseline technology that would show as plain "X" is reported as "US"
                     // instead, unless the baseline is an SHEV or later hybrid. A superseded "XS"
                     // value is not changed.
-                    if (techStatus == "X" && isBaselineTech && !isFlexivleBaseline)
+                    if (techStatus == "X" && isBaselineTech && !isFlexibleBaseline)
                     {
                         techStatus = "US";
                     }
