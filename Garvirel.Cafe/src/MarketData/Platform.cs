@@ -12,7 +12,7 @@ namespace Garvirel.Cafe.MarketData {
         /// <summary>
         /// Constructor to initialize BaselineInfo.
         /// </summary>
-        /// <param name="baselineInfo">Baseline Linearizable.</param>
+        /// <param name="baselineInfo">Baseline information.</param>
         public Platform(BaselinePlatform baselineInfo) : base(baselineInfo) { }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Garvirel.Cafe.MarketData {
         /// <summary>
         /// Constructor to initialize BaselineInfo.
         /// </summary>
-        /// <param name="baselineInfo">Baseline Linearizable.</param>
+        /// <param name="baselineInfo">Baseline information.</param>
         public PlatformFamily(BaselineComponentFamily baselineInfo) : 
             base(baselineInfo) { }
 

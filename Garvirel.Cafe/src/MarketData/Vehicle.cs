@@ -15,7 +15,7 @@ namespace Garvirel.Cafe.MarketData {
         /// <summary>
         /// Constructor to initialize BaselineInfo.
         /// </summary>
-        /// <param name="baselineInfo">Baseline Linearizable.</param>
+        /// <param name="baselineInfo">Baseline information.</param>
         public Vehicle(BaselineVehicle baselineInfo) : base(baselineInfo) {
             // The array has one slot per technology index, and every slot starts null.
             TechUtilization = new TechnologyUtilization[TechnologyIndexes.TechnologyCount];
@@ -130,7 +130,7 @@ namespace Garvirel.Cafe.MarketData {
         IAnnualValue<IVehicleRevision> IVehicle.Revisions => Revisions;
 
         /// <summary>
-        /// Validates and links a linearizable to an industry.
+        /// Validates and links the vehicle to an industry.
         /// </summary>
         /// <param name="industry"></param>
         public override void LinkToIndustry(IIndustry industry) {

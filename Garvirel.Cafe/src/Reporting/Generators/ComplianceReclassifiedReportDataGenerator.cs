@@ -227,8 +227,8 @@ namespace Garvirel.Cafe.Reporting.Generators
             // Prevent empty rows
             if (sales == 0 && baseSales == 0)
             {
-                // 30 zeros keep the row width: 15 totals plus 15 averages.
-                AppendBuffer(0, 30);
+                // Zeros keep the row width: the cost totals plus the cost averages.
+                AppendBuffer(0, 2 * NumCostValues);
             }
             else
             {

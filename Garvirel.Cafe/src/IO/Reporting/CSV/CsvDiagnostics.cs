@@ -74,7 +74,7 @@ namespace Garvirel.Cafe.IO.Reporting.CSV
                 Write(bi.CurbWeight);
                 Write(rev.CurbWeight);
                 Write(bi.CurbWeight - rev.CurbWeight);
-                // Baseline values first, then this year's revision. Each call writes six columns:
+                // Baseline values first, then this year's revision. Each call writes five columns:
                 // primary FE, secondary FE, combined FE, fuel and fuel share.
                 WriteFuelValues(scen, year, bi.FuelEconomy, bi.FuelShare, veh.RegClass);
                 WriteFuelValues(scen, year, rev.FuelEconomy, rev.FuelShare, veh.RegClass);
