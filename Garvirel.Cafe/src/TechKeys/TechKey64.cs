@@ -147,8 +147,7 @@ namespace Garvirel.Cafe.TechKeys
 		{
 			if (obj is TechKey64)
 			{
-				var key = (TechKey64) obj;
-				return Equals(key);
+				return Equals((TechKey64) obj);
 			}
 			else
 				return false;

@@ -120,8 +120,7 @@ namespace Garvirel.Cafe.VehicleSimulation
             try
             {
                 sr = new StreamReader(ms);
-                string line = null;
-                line = sr.ReadLine();
+                string line = sr.ReadLine();
                 // The version line must be exactly 15 characters: eight digits, one separator
                 // character at position 8, then six digits. Only the digit runs are checked.
                 if (line != startHeader || !(sr.ReadLine() is string ver && ver.Length == 15 && Interaction.IsInteger(ver.Substring(0, 8)) && Interaction.IsInteger(ver.Substring(9, 6))))

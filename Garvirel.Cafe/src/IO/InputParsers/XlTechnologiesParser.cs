@@ -452,10 +452,9 @@ namespace Garvirel.Cafe.IO.InputParsers
 				gliderShare[i] = GetDouble(rowIndexes[i], tableIndexes[1], 0.0);
 
 
-			var ret = new Dictionary<string, object>() {
+			return new Dictionary<string, object>() {
 				["GliderShare"] = Array.AsReadOnly(gliderShare)
 			};
-			return ret;
 		}
 
 		private IReadOnlyList<TechnologyInfo> LoadTechnologies(int wsIndex, TechInfo[] techInfo)

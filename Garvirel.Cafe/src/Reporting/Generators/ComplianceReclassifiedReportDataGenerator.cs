@@ -32,16 +32,15 @@ namespace Garvirel.Cafe.Reporting.Generators
             : base(scen, data, settings)
         {
             Flags |= DataGeneratorFlags.Reclassified;
-            var c = Data.ScenarioData.ManufacturerCount;
-            _mfrRange = new Range(0, c - 1, true);
+            _mfrRange = new Range(0, Data.ScenarioData.ManufacturerCount - 1, true);
         }
 
         protected override bool WriteYearTotals => false;
 
         /// <summary>
-        /// Rows come out in manufacturer order, then reporting-class order. mfr is never null here,
-        /// so no industry rows are produced. year must not be null, because year.Value throws
-        /// InvalidOperationException.
+        /// Rows come out in manufacturer order, then reporting-class order. The range ends with a
+        /// null mfr, which gives the industry TOTAL rows. year must not be null, because year.Value
+        /// throws InvalidOperationException.
         /// </summary>
         protected override IEnumerator<object[]> GetYearEnumerator(int? year)
         {            

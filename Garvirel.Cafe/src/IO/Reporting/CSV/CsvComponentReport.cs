@@ -47,7 +47,7 @@ namespace Garvirel.Cafe.IO.Reporting.CSV
             }
             else
             {
-                return (IOEMComponentRevision)veh.GetEngineRevision(year);
+                return veh.GetEngineRevision(year);
             }
         }
 
